@@ -123,8 +123,8 @@ public class KNmDssinTests : IClassFixture<Servidor>
         Assert.InRange(kn.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         kn.ActualizarSalidas("PRG01");
         kn.AsignaEmpresa(new object[] { "EMP1" });
-        Assert.Contains("ActualizarSalidas PRG01", servidor.Lineas);
-        Assert.Contains("AsignaEmpresa EMP1", servidor.Lineas);
+        Assert.True(servidor.Recibio("ActualizarSalidas PRG01"));
+        Assert.True(servidor.Recibio("AsignaEmpresa EMP1"));
         kn.BuscarPathProgramaArreglo(new object[] { "nomina" }, "p=1", "A", "ana", out object rutas);
         Assert.Equal(new object[] { "A/ana/nomina?p=1" }, rutas);
         Assert.Equal(3, kn.GenerarRMT(new object[] { 1, 2, 3 }));

@@ -25,6 +25,7 @@ public class ReconexionTests : IDisposable
     {
         servidor.Reiniciar();
         Assert.Equal(esperado, llamada());
+        Assert.True(servidor.Recibio(operacion));
         Assert.Equal(new[] { "ProgramLogin", operacion }, servidor.Lineas.GetRange(1, 2));
     }
 
@@ -50,6 +51,7 @@ public class ReconexionTests : IDisposable
         object parametros = "", owner = "";
         Assert.Throws<COMException>(() => kn.AS_Execute("T", "x", ref parametros, ref owner));
         Assert.Throws<COMException>(() => kn.Generic(new object[] { "a" }, out _));
+        // The faulted channel is aborted, not closed, when the test disposes the client.
         Assert.DoesNotContain("AS_Execute", servidor.Lineas);
         Assert.DoesNotContain("ProgramLogin", servidor.Lineas);
     }

@@ -43,6 +43,15 @@ public sealed class Servidor : IDisposable
             throw new Exception("El servidor no abrio: " + exe);
     }
 
+    // The lines arrive through a pipe, maybe after the reply to the call that printed them.
+    public bool Recibio(string linea)
+    {
+        for (int i = 0; i < 100; i++, Thread.Sleep(50))
+            lock (Lineas)
+                if (Lineas.Contains(linea)) return true;
+        return false;
+    }
+
     public void Reiniciar()
     {
         Dispose();
