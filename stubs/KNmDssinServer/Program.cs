@@ -30,7 +30,7 @@ public class Servicio : IKNmDssinWCF
 
     static string Texto(object[] datos) => datos == null ? "" : string.Join("|", datos);
 
-    List<string> Tabla(string proveedor)
+    static List<string> Tabla(string proveedor)
     {
         if (!Tablas.TryGetValue(proveedor, out var filas))
             Tablas[proveedor] = filas = new List<string>();
