@@ -68,13 +68,17 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
 
     #region [D] Set_Appserver
     /// <summary>
-    /// Must be called before any other member. Calling it again replaces the channel but does not
-    /// close the previous one.
+    /// Must be called before any other member. Calling it again aborts the previous channel and
+    /// replaces it.
     /// </summary>
     public  void Set_Appserver(string valueA, string valueB)
     {
         g_valueA = valueA;
         g_valueB = valueB;
+        if (com != null)
+        {
+            ((IClientChannel)com).Abort();
+        }
         com = new ServiceWrapper<KNmDssinBD.ServiceReference.IKNmDssinWCF>(valueA, valueB).Channel;       
        
     }
@@ -101,7 +105,16 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
 
             else
             {
-                ((IClientChannel)com).Close();
+                try
+                {
+                    ((IClientChannel)com).Close();
+                }
+                catch (Exception)
+                {
+                    // A close that fails still has to release the channel.
+                    ((IClientChannel)com).Abort();
+                    throw;
+                }
             }
         }
 
@@ -111,8 +124,9 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
     #region [D] AS_ApplyUpdates
 
     /// <summary>
-    /// A lost connection or a timeout triggers one reconnect and one retry. An exception from the
-    /// retry is not converted and reaches the caller as it is.
+    /// A lost connection triggers one reconnect and one retry. An exception from the retry is not
+    /// converted and reaches the caller as it is. After a timeout the server may already have
+    /// applied the delta, so it reconnects but does not resend it.
     /// </summary>
     public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
     {
@@ -144,16 +158,10 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             }
             return com2;
         }
-        catch (TimeoutException)
+        catch (TimeoutException ex)
         {
             InicializaServer();
-            com2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-            if (com2 == null)
-            {
-                return System.DBNull.Value;
-            }
-            return com2;
-
+            throw new COMException(ex.GetType().FullName + this.Message);
         }
         catch (Exception ex)
         {
@@ -623,8 +631,9 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
 
     #region [D] EjecutarSQL
     /// <summary>
-    /// Like AS_ApplyUpdates, this reconnects once and retries on a lost connection or timeout. An
-    /// exception from the retry is not converted to a COMException.
+    /// Like AS_ApplyUpdates, this reconnects once and retries on a lost connection, and after a
+    /// timeout reconnects without running the statement again. An exception from the retry is not
+    /// converted to a COMException.
     /// </summary>
     public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
     {
@@ -651,15 +660,10 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             return lpResultado;
 
         }
-        catch (TimeoutException)
+        catch (TimeoutException exception)
         {
             InicializaServer();
-            object[] lpDataIN = (object[])pDataIN;
-            object[] lpDataOUT;
-            int lpResultado = this.com.EjecutarSQL(lpDataIN, out lpDataOUT, out pStError);
-            pDataOUT = lpDataOUT;
-            return lpResultado;
-
+            throw new COMException(exception.GetType().FullName + "  " + this.Message);
         }
         catch (Exception exception)
         {

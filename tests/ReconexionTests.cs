@@ -1,5 +1,8 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Threading;
 using KNmDssinBD;
 using Xunit;
 
@@ -40,6 +43,31 @@ public class ReconexionTests : IDisposable
         ReintentaTrasReiniciar("AS_GetParams", () => kn.AS_GetParams("T", ref owner), 0);
         ReintentaTrasReiniciar("AS_RowRequest", () => kn.AS_RowRequest("T", "f", 1, ref owner), "T:f");
         ReintentaTrasReiniciar("EjecutarSQL", () => kn.EjecutarSQL(new object[] { "a" }, out _, out _), 1);
+    }
+
+    // The replies are held back past the channel's timeout, after the server has carried out the call.
+    [Fact]
+    public void LlamadasQueModificanNoSeReenvianTrasTiempoAgotado()
+    {
+        using var relevo = new Relevo(servidor.Puerto);
+        using var lento = new KNmDssin();
+        lento.Set_Appserver(relevo.Direccion, "KNmDssin");
+        lento.ProgramLogin(new object[] { "ana", "clave" }, out _, out _);
+        object owner = "";
+        NoReenviaTrasTiempoAgotado(lento, relevo, "AS_ApplyUpdates", () => lento.AS_ApplyUpdates("T", "1;Ana", 0, out _, ref owner));
+        NoReenviaTrasTiempoAgotado(lento, relevo, "EjecutarSQL", () => lento.EjecutarSQL(new object[] { "a" }, out _, out _));
+    }
+
+    void NoReenviaTrasTiempoAgotado(KNmDssin lento, Relevo relevo, string operacion, Action llamada)
+    {
+        var canal = (IContextChannel)typeof(KNmDssin).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lento);
+        canal.OperationTimeout = TimeSpan.FromSeconds(1);
+        lock (servidor.Lineas) servidor.Lineas.Clear();
+        relevo.Retener(TimeSpan.FromSeconds(3));
+        var ex = Assert.Throws<COMException>(llamada);
+        Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+        Thread.Sleep(500);
+        lock (servidor.Lineas) Assert.Equal(new[] { operacion, "ProgramLogin" }, servidor.Lineas);
     }
 
     [Fact]
