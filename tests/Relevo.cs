@@ -5,11 +5,13 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 
 // Passes connections on to the stand-in server. Retener holds back the server's replies, for a
-// while, on the connections open at that moment, as a slow network would.
+// while, on the connections open at that moment, as a slow network would. A client's closing is
+// passed on only at the end, as Mono's server can miss a connection that opens while another closes.
 public sealed class Relevo : IDisposable
 {
     readonly TcpListener escucha;
     readonly List<DateTime[]> retenidas = new List<DateTime[]>();
+    readonly List<TcpClient> servidores = new List<TcpClient>();
 
     // It takes the server's port on another loopback address, as the server checks the port it is called on.
     public Relevo(int puerto)
@@ -24,9 +26,13 @@ public sealed class Relevo : IDisposable
                 var servidor = new TcpClient();
                 await servidor.ConnectAsync(IPAddress.Loopback, puerto);
                 var hasta = new DateTime[1];
-                lock (retenidas) retenidas.Add(hasta);
+                lock (retenidas)
+                {
+                    retenidas.Add(hasta);
+                    servidores.Add(servidor);
+                }
                 _ = Copiar(cliente, servidor, new DateTime[1]);
-                _ = Copiar(servidor, cliente, hasta);
+                _ = Copiar(servidor, cliente, hasta).ContinueWith(_ => cliente.Close());
             }
         });
     }
@@ -52,9 +58,11 @@ public sealed class Relevo : IDisposable
             }
         }
         catch (Exception) { }
-        de.Close();
-        a.Close();
     }
 
-    public void Dispose() => escucha.Stop();
+    public void Dispose()
+    {
+        escucha.Stop();
+        lock (retenidas) servidores.ForEach(servidor => servidor.Close());
+    }
 }
