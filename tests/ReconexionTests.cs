@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.Threading;
 using KNmDssinBD;
 using Xunit;
 
@@ -29,7 +28,7 @@ public class ReconexionTests : IDisposable
         servidor.Reiniciar();
         Assert.Equal(esperado, llamada());
         Assert.True(servidor.Recibio(operacion));
-        Assert.Equal(new[] { "ProgramLogin", operacion }, servidor.Lineas.GetRange(1, 2));
+        lock (servidor.Lineas) Assert.Equal(new[] { "ProgramLogin", operacion }, servidor.Lineas.GetRange(1, 2));
     }
 
     [Fact]
@@ -66,7 +65,7 @@ public class ReconexionTests : IDisposable
         relevo.Retener(TimeSpan.FromSeconds(3));
         var ex = Assert.Throws<COMException>(llamada);
         Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
-        Thread.Sleep(500);
+        Assert.True(servidor.Recibio("ProgramLogin"));
         lock (servidor.Lineas) Assert.Equal(new[] { operacion, "ProgramLogin" }, servidor.Lineas);
     }
 
