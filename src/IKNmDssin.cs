@@ -13,10 +13,10 @@ using System.Runtime.InteropServices;
 public interface IKNmDssin
 {
     /// <summary>
-    /// Both values go unchanged to the service wrapper that builds the channel; they are also kept
-    /// for reconnects.
+    /// The server's host:port and the service path go unchanged to the service wrapper that builds
+    /// the channel; they are also kept for reconnects.
     /// </summary>
-    void Set_Appserver(string valueA, string valueB);
+    void Set_Appserver(string pStServidor, string pStServicio);
     #region [D] ProgramLogin
     int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError); 
     #endregion 

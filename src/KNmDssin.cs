@@ -37,7 +37,7 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
     /// The two connection values are kept for the same reason: a reconnect rebuilds the channel
     /// from them.
     /// </summary>
-    private string g_Txterror, g_valueA, g_valueB;
+    private string g_Txterror, g_Servidor, g_Servicio;
     /// <summary>
     /// This text replaces the exception message for timeouts and for lost connections that are not
     /// retried.
@@ -56,7 +56,7 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
     /// </summary>
     private void InicializaServer()
     {
-        Set_Appserver(g_valueA, g_valueB);
+        Set_Appserver(g_Servidor, g_Servicio);
         // Only a result of 1 counts as a failed login. ProgramLogin returns 0 when the connection
         // itself fails, so in that case this method does not throw and the caller's retry runs
         // anyway.
@@ -71,15 +71,15 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
     /// Must be called before any other member. Calling it again aborts the previous channel and
     /// replaces it.
     /// </summary>
-    public  void Set_Appserver(string valueA, string valueB)
+    public  void Set_Appserver(string pStServidor, string pStServicio)
     {
-        g_valueA = valueA;
-        g_valueB = valueB;
+        g_Servidor = pStServidor;
+        g_Servicio = pStServicio;
         if (com != null)
         {
             ((IClientChannel)com).Abort();
         }
-        com = new ServiceWrapper<KNmDssinBD.ServiceReference.IKNmDssinWCF>(valueA, valueB).Channel;       
+        com = new ServiceWrapper<KNmDssinBD.ServiceReference.IKNmDssinWCF>(pStServidor, pStServicio).Channel;       
        
     }
     #endregion
