@@ -130,16 +130,16 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
     /// </summary>
     public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
     {
-        object com2;
+        object resultado;
         try
         {
-            com2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
             // A null result is returned as DBNull so that the COM caller gets a null variant.
-            if (com2 == null)
+            if (resultado == null)
             {
                 return System.DBNull.Value;
             }
-            return com2;
+            return resultado;
         }
 
         catch (FaultException ex)
@@ -151,12 +151,12 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             // FaultException derives from CommunicationException, so its catch has to stay above
             // this one or service faults would also trigger reconnects.
             InicializaServer();
-            com2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-            if (com2 == null)
+            resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            if (resultado == null)
             {
                 return System.DBNull.Value;
             }
-            return com2;
+            return resultado;
         }
         catch (TimeoutException ex)
         {
@@ -203,16 +203,16 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             m_Params[0] = Params;
         }
 
-        object com2;
+        object resultado;
         try
         {
 
 
-            com2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref m_Params, ref OwnerData);
+            resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref m_Params, ref OwnerData);
             // The array the service returns through Params is dropped; the caller always gets ""
             // back.
             Params = "";
-            return com2;
+            return resultado;
         }
         catch (FaultException ex)
         {
@@ -221,16 +221,16 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
         catch (CommunicationException)
         {
             InicializaServer();
-            com2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref m_Params, ref OwnerData);
+            resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref m_Params, ref OwnerData);
             Params = "";
-            return com2;
+            return resultado;
         }
         catch (TimeoutException)
         {
             InicializaServer();
-            com2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref m_Params, ref OwnerData);
+            resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref m_Params, ref OwnerData);
             Params = "";
-            return com2;
+            return resultado;
 
         }
         catch (Exception ex)
@@ -645,9 +645,9 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             pDataOUT = lpDataOUT;
             return lpResultado;
         }
-        catch (FaultException exception1)
+        catch (FaultException ex)
         {
-            throw new COMException(exception1.Message);
+            throw new COMException(ex.Message);
         }
         catch (CommunicationException)
         {
@@ -660,14 +660,14 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             return lpResultado;
 
         }
-        catch (TimeoutException exception)
+        catch (TimeoutException ex)
         {
             InicializaServer();
-            throw new COMException(exception.GetType().FullName + "  " + this.Message);
+            throw new COMException(ex.GetType().FullName + "  " + this.Message);
         }
-        catch (Exception exception)
+        catch (Exception ex)
         {
-            throw new COMException(exception.GetType().FullName + "  " + exception.Message);
+            throw new COMException(ex.GetType().FullName + "  " + ex.Message);
         }
     }
     #endregion
