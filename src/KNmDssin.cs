@@ -192,7 +192,7 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
         }
 
         object[] m_Params;
-        if ((Params is System.Object[]) && ((!(Params is System.DBNull))))
+        if (Params is System.Object[])
         {
             m_Params = (object[])Params;
         }
@@ -415,7 +415,7 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
             g_data_in = p_data_in;
             object[] v_p_data_in = (object[])p_data_in;
             object[] v_p_data_out;
-            int flag = (int)this.com.ProgramLogin((Object[])v_p_data_in, out v_p_data_out, out p_txtError);
+            int flag = this.com.ProgramLogin(v_p_data_in, out v_p_data_out, out p_txtError);
             p_data_out = v_p_data_out;
             return flag;
         }
@@ -579,8 +579,7 @@ public class KNmDssin : KNmDssinBD.IKNmDssin, Midas.IAppServer, IDisposable
         try
         {
             object[] lpDataIN = (object[])pDataIN;
-            int res = com.GenerarRMT(lpDataIN);
-            return res;
+            return com.GenerarRMT(lpDataIN);
         }
         catch (FaultException ex)
         {
