@@ -79,7 +79,10 @@ public class ReconexionTests : IDisposable
         Assert.Throws<COMException>(() => kn.AS_Execute("T", "x", ref parametros, ref owner));
         Assert.Throws<COMException>(() => kn.Generic(new object[] { "a" }, out _));
         // The faulted channel is aborted, not closed, when the test disposes the client.
-        Assert.DoesNotContain("AS_Execute", servidor.Lineas);
-        Assert.DoesNotContain("ProgramLogin", servidor.Lineas);
+        lock (servidor.Lineas)
+        {
+            Assert.DoesNotContain("AS_Execute", servidor.Lineas);
+            Assert.DoesNotContain("ProgramLogin", servidor.Lineas);
+        }
     }
 }
